@@ -1455,8 +1455,8 @@ namespace PHYSICS
 
         #region 全局静态变量
         float miucorner, energylostwall;
-        Vector3 vtrack;//进球引导线
-        Vector3 wtrack;
+        public Vector3 vtrack;//进球引导线
+        public Vector3 wtrack;
         #endregion
 
         #region 小球碰撞

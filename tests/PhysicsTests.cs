@@ -304,6 +304,21 @@ namespace PHYSICS.Tests
             Assert.False(p.InHole(p1, p2, p3, p4, new Vector3(4, 0, 2)));
         }
 
+        [Fact]
+        public void OntrackMovesAlongTheReturnTrack()
+        {
+            Physics p = Configure();
+            p.Ontrack(50, 20, 2, new Vector3(10, 0, 30));
+            Near(100, 0, 0, p.vtrack);
+            Near(0, 0, 5732.484f, p.wtrack, 0.01f);
+            p.Ontrack(50, 20, 2, new Vector3(40, 0, 10));
+            Near(0, 0, 100, p.vtrack);
+            Near(-5732.484f, 0, 0, p.wtrack, 0.01f);
+            p.Ontrack(50, 20, 2, new Vector3(55, 0, 18));
+            Near(200, 0, 500, p.vtrack);
+            Near(-28662.42f, 0, 11464.97f, p.wtrack, 0.05f);
+        }
+
         // A guide segment from the origin to (10, 0, 0) at speed 100 along x.
         private static Vector3[] Segment()
         {
