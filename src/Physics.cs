@@ -1147,7 +1147,7 @@ namespace PHYSICS
                    && V[j].x * qiediandian1.y - V[j].z * qiediandian1.x >= 0
                    && V[j].x * qiediandian2.y - V[j].z * qiediandian2.x <= 0)
             {
-                t = (Mathf.Abs(jdian1.x * jdian2.y - jdian1.y * jdian2.x) / dian1dian2.magnitude - radius) / Mathf.Abs(Vector2.Dot(new Vector2(dian1dian2.y, dian1dian2.x), new Vector2(V[j].x, V[j].z)) / dian1dian2.magnitude);
+                t = (Mathf.Abs(jdian1.x * jdian2.y - jdian1.y * jdian2.x) / dian1dian2.magnitude - radius) / Mathf.Abs(Vector2.Dot(new Vector2(-dian1dian2.y, dian1dian2.x), new Vector2(V[j].x, V[j].z)) / dian1dian2.magnitude);
                 if (t < collidetime)
                 {
                     nid = n;

@@ -381,6 +381,20 @@ namespace PHYSICS.Tests
         }
 
         [Fact]
+        public void DetectionBoundaryFindsAnAngledCushion()
+        {
+            Physics p = Configure(radius: 2.86f);
+            Vector3[] position = { new Vector3(10, 0, 10), new Vector3(80, 0, 80) }, V = { new Vector3(100, 0, 100) };
+            bool pengball = false, pengball1 = false, pengcorner = false, pengout = false, pengin = false, penginhole = false;
+            int pid = -1, nid = -1;
+            float collidetime = 1;
+            p.DetectionBoundary(position, V, 0, 7, new Vector2(0, 100), new Vector2(100, 0),
+                ref pengball, ref pengball1, ref pengcorner, ref pengout, ref pengin, ref penginhole, ref pid, ref collidetime, ref nid);
+            Assert.True(pengin);
+            Assert.Equal(0.3798f, collidetime, 1e-3f);
+        }
+
+        [Fact]
         public void GuideLinesAfterTheFirstHit()
         {
             Physics p = Configure();
