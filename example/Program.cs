@@ -107,16 +107,15 @@ while (steps < Ball.Steps && Array.Exists(balls, b => b.moving))
 {
     foreach (Ball b in balls)
     {
-        if (b.inhole > 0 && !b.moving)
-        {
-            continue;
-        }
         if (b.inhole > 0)
         {
-            physics.Ontrack(xtrack, ztrack, b.inhole, b.position);
-            b.position += physics.vtrack * dt;
-            b.transform.Rotate(physics.wtrack * dt, Space.World);
-            b.moving = b.position.x < xtrack || b.position.z <= ztrack;
+            if (b.moving)
+            {
+                physics.Ontrack(xtrack, ztrack, b.inhole, b.position);
+                b.position += physics.vtrack * dt;
+                b.transform.Rotate(physics.wtrack * dt, Space.World);
+                b.moving = b.position.x < xtrack || b.position.z <= ztrack;
+            }
             continue;
         }
         bool pengball = false, pengb = false, pengj = false;
