@@ -415,6 +415,7 @@ namespace PHYSICS
             if (m1 >= 0 && m2 <= 0)
             {
                 nowjuli = Mathf.Abs(dian1ball.x * dian2ball.y - dian1ball.y * dian2ball.x) / dian1dian2.magnitude;
+                nowjuli = nowjuli * nowjuli;
             }
             // Offset of one radius perpendicular to the cushion. qiediandian1 and qiediandian2 are
             // the cushion ends moved inward by it, so the ball centre is tested as a point.

@@ -176,6 +176,14 @@ namespace PHYSICS.Tests
             Near(50, 0, 1, pos);
             Near(0, 0, 450, v, 0.01f);
             Assert.Equal(7L, p.getSeed());
+
+            // A ball of radius 0.5 already 0.4 from the cushion is moved back out and bounces.
+            p = Configure(radius: 0.5f);
+            pos = new Vector3(50, 0, 0.4f);
+            v = new Vector3(0, 0, -5);
+            bool pengb = false;
+            Assert.True(p.Boundary(new Vector2(100, 0), new Vector2(0, 0), true, ref pos, ref v, ref w, ref pengb));
+            Near(50, 0, 0.5f, pos);
         }
 
         [Fact]
