@@ -3,10 +3,6 @@
 // drawn: Transform only keeps the rotation it is given.
 using System;
 
-namespace UnityEngine.Events
-{
-}
-
 namespace UnityEngine
 {
     public struct Vector2
