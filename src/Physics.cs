@@ -360,9 +360,9 @@ namespace PHYSICS
             // Angular velocity = impulse × lever arm / (0.4 · mass · radius²), the solid-sphere
             // inertia. Dividing by π/180 gives degrees per second, matching the conversions used
             // elsewhere. spin scales all three axes by (1 + spin).
-            w.x = (1 + spin) * I / (0.4f * mass * radius * radius * 3.1415927f / 180) * ((z * Mathf.Cos(phi) + h * Mathf.Sin(phi)) * sina + x * Mathf.Sin(phi) * cosa);
-            w.z = (1 + spin) * I / (0.4f * mass * radius * radius * 3.1415927f / 180) * (-(z * Mathf.Cos(phi) + h * Mathf.Sin(phi)) * cosa + x * Mathf.Sin(phi) * sina);
-            w.y = -(1 + spin) * I * Mathf.Cos(phi) / (0.4f * mass * radius * radius * 3.1415927f / 180) * x;
+            w.x = (1 + spin) * I / (0.4f * mass * radius * radius * Mathf.PI / 180) * ((z * Mathf.Cos(phi) + h * Mathf.Sin(phi)) * sina + x * Mathf.Sin(phi) * cosa);
+            w.z = (1 + spin) * I / (0.4f * mass * radius * radius * Mathf.PI / 180) * (-(z * Mathf.Cos(phi) + h * Mathf.Sin(phi)) * cosa + x * Mathf.Sin(phi) * sina);
+            w.y = -(1 + spin) * I * Mathf.Cos(phi) / (0.4f * mass * radius * radius * Mathf.PI / 180) * x;
         }
 
         public bool Boundary(Vector2 dian1, Vector2 dian2, bool Out,
@@ -460,8 +460,8 @@ namespace PHYSICS
             }
             // Slip of the contact point along the cushion (t) and vertically (y). xishu1 and
             // xishu2 form the unit direction opposing it. Below eps both stay 0, which avoids 0/0.
-            vxiangt = v1t - 0.017453292f * radius * w.y;
-            vxiangy = 0.017453292f * radius * w1t;
+            vxiangt = v1t - Mathf.Deg2Rad * radius * w.y;
+            vxiangy = Mathf.Deg2Rad * radius * w1t;
             if (!Physics_Switch)
             {
                 vxiangt = FixFloat(vxiangt);
@@ -633,8 +633,8 @@ namespace PHYSICS
             w1t = -w.x * sinalpha + w.z * cosalpha;
             // One random value per tip bounce, for both game types.
             energylostwall = getRand(0.9f, 1f);
-            vxiangt = v1t - 0.017453292f * radius * w.y;
-            vxiangy = 0.017453292f * radius * w1t;
+            vxiangt = v1t - Mathf.Deg2Rad * radius * w.y;
+            vxiangy = Mathf.Deg2Rad * radius * w1t;
             if (!Physics_Switch)
             {
                 vxiangt = FixFloat(vxiangt);
@@ -1290,8 +1290,8 @@ namespace PHYSICS
             v1t = -V[j].x * sinalpha + V[j].z * cosalpha;
             w1t = -W[j].x * sinalpha + W[j].z * cosalpha;
             energylostwall = getRandNow(0.9f, 1f);
-            vxiangt = v1t - 0.017453292f * radius * W[j].y;
-            vxiangy = 0.017453292f * radius * w1t;
+            vxiangt = v1t - Mathf.Deg2Rad * radius * W[j].y;
+            vxiangy = Mathf.Deg2Rad * radius * w1t;
             xishu1 = 0f;
             if (Mathf.Abs(vxiangt) > eps || Mathf.Abs(vxiangy) > eps)
             {
@@ -1345,8 +1345,8 @@ namespace PHYSICS
                 v1t = -V[j].x * sinalpha + V[j].z * cosalpha;
                 w1t = -W[j].x * sinalpha + W[j].z * cosalpha;
                 energylostwall = getRandNow(0.9f, 1f);
-                vxiangt = v1t - 0.017453292f * radius * W[j].y;
-                vxiangy = 0.017453292f * radius * w1t;
+                vxiangt = v1t - Mathf.Deg2Rad * radius * W[j].y;
+                vxiangy = Mathf.Deg2Rad * radius * w1t;
                 xishu1 = 0f;
                 if (Mathf.Abs(vxiangt) > eps || Mathf.Abs(vxiangy) > eps)
                 {

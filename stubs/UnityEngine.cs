@@ -79,6 +79,9 @@ namespace UnityEngine
 
     public static class Mathf
     {
+        public const float PI = (float)Math.PI;
+        public const float Deg2Rad = PI / 180;
+
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Sin(float f) { return (float)Math.Sin(f); }
