@@ -168,29 +168,29 @@ namespace PHYSICS
         /// on the same value. The magnitude is scaled into [10000, 100000), then floored (or
         /// rounded when Round_Switch is set), then scaled back. Example: 3.14159 → 31415.9 × 0.0001
         /// → 3.1415, or 3.1416 when rounding. Example: 1234567 → 12345.67 × 100 → 1234500. Any |f|
-        /// below eps returns 0. The sign is restored through temp.
+        /// below eps returns 0. The sign is restored through scale.
         /// </summary>
         public float FixFloat(float f)
         {
-            float temp = 1;
+            float scale = 1;
             if (f < 0)
             {
-                temp = -1;
+                scale = -1;
                 f = -f;
             }
             if (f < eps) return 0;
             while (f >= 100000)
             {
-                temp *= 10;
+                scale *= 10;
                 f /= 10;
             }
             while (f < 10000)
             {
-                temp /= 10;
+                scale /= 10;
                 f *= 10;
             }
-            if (Round_Switch) return Mathf.RoundToInt(f) * temp;
-            else return Mathf.FloorToInt(f) * temp;
+            if (Round_Switch) return Mathf.RoundToInt(f) * scale;
+            else return Mathf.FloorToInt(f) * scale;
         }
         #endregion
 
@@ -477,15 +477,15 @@ namespace PHYSICS
             }
             // Normal speed is reversed and scaled by the random factor in [0.9, 1).
             v1n1 = -energylostwall * v1n;
-            float Temp = 1;
+            float speedfactor = 1;
             if (Physics_Switch2)
-                Temp = 1 + Mathf.Abs(v1n) / 5000;
+                speedfactor = 1 + Mathf.Abs(v1n) / 5000;
             if (Out)
             {
-                bianhua = Mathf.Abs(miubian * (v1n1 - v1n) * Temp);
+                bianhua = Mathf.Abs(miubian * (v1n1 - v1n) * speedfactor);
                 // Capped at 2/7 of the tangential slip, the change that ends sliding for a solid
                 // sphere. Example: slip 7 with an uncapped value of 5 → 2.
-                if (Mathf.Abs(miubian * (v1n1 - v1n) * Temp) > Mathf.Abs(vxiangt) * 2 / 7)
+                if (Mathf.Abs(miubian * (v1n1 - v1n) * speedfactor) > Mathf.Abs(vxiangt) * 2 / 7)
                 {
                     bianhua = Mathf.Abs(vxiangt) * 2 / 7;
                     if (!Physics_Switch)
@@ -496,8 +496,8 @@ namespace PHYSICS
             }
             else
             {
-                bianhua = Mathf.Abs(miuinbian * Temp * (v1n1 - v1n));
-                if (Mathf.Abs(miuinbian * Temp * (v1n1 - v1n)) > Mathf.Abs(vxiangt) * 2 / 7)
+                bianhua = Mathf.Abs(miuinbian * speedfactor * (v1n1 - v1n));
+                if (Mathf.Abs(miuinbian * speedfactor * (v1n1 - v1n)) > Mathf.Abs(vxiangt) * 2 / 7)
                 {
                     bianhua = Mathf.Abs(vxiangt) * 2 / 7;
                     if (!Physics_Switch)
@@ -647,12 +647,12 @@ namespace PHYSICS
                 xishu1 = -vxiangt / Mathf.Sqrt(vxiangy * vxiangy + vxiangt * vxiangt);
                 xishu2 = -vxiangy / Mathf.Sqrt(vxiangy * vxiangy + vxiangt * vxiangt);
             }
-            float Temp = 1;
+            float speedfactor = 1;
             if (Physics_Switch2)
-                Temp = 1 + Mathf.Abs(v1n) / 5000;
+                speedfactor = 1 + Mathf.Abs(v1n) / 5000;
             v1n1 = -energylostwall * v1n;
-            bianhua = Mathf.Abs(miucorner * (v1n1 - v1n) * Temp);
-            if (Mathf.Abs(miucorner * (v1n1 - v1n) * Temp) > Mathf.Abs(vxiangt) * 2 / 7)
+            bianhua = Mathf.Abs(miucorner * (v1n1 - v1n) * speedfactor);
+            if (Mathf.Abs(miucorner * (v1n1 - v1n) * speedfactor) > Mathf.Abs(vxiangt) * 2 / 7)
             {
                 bianhua = Mathf.Abs(vxiangt) * 2 / 7;
                 if (!Physics_Switch)
@@ -1353,21 +1353,21 @@ namespace PHYSICS
                     xishu1 = -vxiangt / Mathf.Sqrt(vxiangy * vxiangy + vxiangt * vxiangt);
                 }
                 v1n1 = -energylostwall * v1n;
-                float Temp = 1;
+                float speedfactor = 1;
                 if (Physics_Switch2)
-                    Temp = 1 + Mathf.Abs(v1n) / 5000;
+                    speedfactor = 1 + Mathf.Abs(v1n) / 5000;
                 if (nid < 6)
                 {
-                    bianhua = Mathf.Abs(miubian * Temp * (v1n1 - v1n));
-                    if (Mathf.Abs(miubian * Temp * (v1n1 - v1n)) > Mathf.Abs(vxiangt) * 2 / 7)
+                    bianhua = Mathf.Abs(miubian * speedfactor * (v1n1 - v1n));
+                    if (Mathf.Abs(miubian * speedfactor * (v1n1 - v1n)) > Mathf.Abs(vxiangt) * 2 / 7)
                     {
                         bianhua = Mathf.Abs(vxiangt) * 2 / 7;
                     }
                 }
                 else
                 {
-                    bianhua = Mathf.Abs(miuinbian * Temp * (v1n1 - v1n));
-                    if (Mathf.Abs(miuinbian * Temp * (v1n1 - v1n)) > Mathf.Abs(vxiangt) * 2 / 7)
+                    bianhua = Mathf.Abs(miuinbian * speedfactor * (v1n1 - v1n));
+                    if (Mathf.Abs(miuinbian * speedfactor * (v1n1 - v1n)) > Mathf.Abs(vxiangt) * 2 / 7)
                     {
                         bianhua = Mathf.Abs(vxiangt) * 2 / 7;
                     }
@@ -1375,10 +1375,10 @@ namespace PHYSICS
                 v1t1 = v1t + bianhua * xishu1;
                 afterboundaryline.x = v1n1 * cosalpha - v1t1 * sinalpha;//穿过胶边的方向和速度
                 afterboundaryline.y = v1n1 * sinalpha + v1t1 * cosalpha;
-                Vector2 hwqbt = new Vector2(-dian1dian2.y, dian1dian2.x).normalized;//碰撞线所在线的方向，因为速度不可能是0，进而也不会同碰撞线平行，所以总会两两相交
+                Vector2 boundarynormal = new Vector2(-dian1dian2.y, dian1dian2.x).normalized;//碰撞线所在线的方向，因为速度不可能是0，进而也不会同碰撞线平行，所以总会两两相交
                 h = Mathf.Abs(jdian1.x * jdian2.y - jdian1.y * jdian2.x) / dian1dian2.magnitude;
                 // Time to reach one radius from the cushion: (distance − radius) / normal speed.
-                t = (h - radius) / Mathf.Abs(hwqbt.x * V[j].x + hwqbt.y * V[j].z);//求碰撞点，比如撞到上面，y距离值不变，v值不变。
+                t = (h - radius) / Mathf.Abs(boundarynormal.x * V[j].x + boundarynormal.y * V[j].z);//求碰撞点，比如撞到上面，y距离值不变，v值不变。
                 ilast = j + 1;//还没落洞
                 position[ilast] = new Vector3(position[j].x + V[j].x * t, 0f, position[j].z + V[j].z * t);
                 cosgama = 1;
