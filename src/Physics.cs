@@ -244,11 +244,11 @@ namespace PHYSICS
             lastW[countTime] = w;
             lastV[countTime] = v;
             // lastW and lastV form a three-slot ring indexed by countTime, so both arrays need at
-            // least three entries. w3 is the previous slot and v3 the next one. With countTime 0,
-            // w3 = 2 and v3 = 1. countTime advances only when the ball keeps moving, at the end of
-            // the else branch.
-            int w3 = (countTime + 2) % 3;
-            int v3 = (countTime + 1) % 3;
+            // least three entries. previous and next are the slots before and after countTime. With
+            // countTime 0, previous = 2 and next = 1. countTime advances only when the ball keeps
+            // moving, at the end of the else branch.
+            int previous = (countTime + 2) % 3;
+            int next = (countTime + 1) % 3;
             //换位置前，求一个下个位置的虚拟速度和位置
             wnext = w - new Vector3(-dragFoceV.z * Instance.constantphy, 0, dragFoceV.x * Instance.constantphy);
             vnext = v + (dragFoceV / mass) * Time.fixedDeltaTime;
@@ -258,8 +258,8 @@ namespace PHYSICS
                 vvnext = new Vector3(FixFloat(vvnext.x), 0, FixFloat(vvnext.z));
             }
             //假动作判断
-            if ((Vector3.Dot(wnext - wnext.y * Vector3.up, w - w.y * Vector3.up) < 0 && Vector3.Dot(lastW[w3] - lastW[w3].y * Vector3.up, w - w.y * Vector3.up) < 0
-                    && Vector3.Dot(lastV[v3], lastV[w3]) < 0 && Vector3.Dot(vnext, v) < 0 && Vector3.Dot(lastV[w3], v) < 0)
+            if ((Vector3.Dot(wnext - wnext.y * Vector3.up, w - w.y * Vector3.up) < 0 && Vector3.Dot(lastW[previous] - lastW[previous].y * Vector3.up, w - w.y * Vector3.up) < 0
+                    && Vector3.Dot(lastV[next], lastV[previous]) < 0 && Vector3.Dot(vnext, v) < 0 && Vector3.Dot(lastV[previous], v) < 0)
                     && v.sqrMagnitude < 100 * sqrSleepv)
             {
                 v = Vector3.zero;
@@ -327,7 +327,7 @@ namespace PHYSICS
                     w.z = 0;
                 }
                 // Advances the ring to the next slot.
-                countTime = v3;
+                countTime = next;
             }
         }
 
