@@ -1504,7 +1504,6 @@ namespace PHYSICS
         Vector2 afterballwhiteballline;
         float cosgama;
         float singama;
-        float sudubi;
         Vector2 afterboundaryline;
         #endregion
         #endregion
